@@ -462,10 +462,10 @@ namespace CyveDex.Controls
 			}
 			sf.LineAlignment = StringAlignment.Center ;
 
-			// The old text is cleared with the background brush before drawing, because
-			// incremental redraws do not repaint the area behind it.
-			g.FillRectangle( BackBrush, this.currentTextRect ) ;
-			g.FillRectangle( BackBrush, this.currentTextRect2 ) ;
+			// The whole slots are cleared with the background brush before drawing, so no part of
+			// a wider old text remains, because incremental redraws do not repaint the area behind it.
+			g.FillRectangle( BackBrush, this.textRect ) ;
+			g.FillRectangle( BackBrush, this.textRect2 ) ;
 			
 			g.DrawString( cursTimeString, numberFont, textBrush, this.currentTextRect, sf ) ;
 			g.DrawString( valueString, numberFont, textBrush, this.currentTextRect2, sf ) ;
@@ -624,25 +624,26 @@ namespace CyveDex.Controls
 		}
 
 		/// <summary>
-		/// Returns a rectangle bounding the Cursor text box
+		/// Returns the fixed slot the Cursor text box is drawn in, so a partial repaint clipped to
+		/// it shows text of any width
 		/// </summary>
 		protected internal Rectangle GetTextRect()
 		{
 			if( this.visible && this.numberVisible )
 			{
-				return this.currentTextRect ;
+				return this.textRect ;
 			}
 			return Rectangle.Empty ;
 		}
 		
 		/// <summary>
-		/// Returns a rectangle bounding the Cursor text box (second one, for displaying value)
+		/// Returns the fixed slot of the second Cursor text box (for displaying value)
 		/// </summary>
 		protected internal Rectangle GetTextRect2()
 		{
 			if( this.visible && this.numberVisible )
 			{
-				return this.currentTextRect2 ;
+				return this.textRect2 ;
 			}
 			return Rectangle.Empty ;
 		}
