@@ -581,12 +581,15 @@ namespace CyveDex.Controls
 
 			if (autoRescale)
 			{
-				// Rebuilds all pixel values from stored data only when the range has moved;
-				// last_minimum and last_range start at -1 so the first pass always rebuilds.
+				// Rebuilds the pixel values of the stored samples only when the range has moved;
+				// last_minimum and last_range start at -1 so the first pass always rebuilds. Empty
+				// slots (-1) stay empty.
 				if (yd != last_minimum || range != last_range)
 				{
 					for (i = 0; i < data.Length; i++)
 					{
+						if (point[i] == -1)
+							continue;
 						val = data[i];
 						// Example: val 75, minimum 50, range 100 gives d 0.25, so the point is
 						// yPtScale/4 pixels above yPtOffset. A zero range gives an infinite or NaN
