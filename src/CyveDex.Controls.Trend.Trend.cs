@@ -506,6 +506,7 @@ public class Trend : Control
         public void ResetLeftScale()
         {
             this.leftScale = new Scale(1);
+            this.leftScale.PropertyChanged += this.propertyHdlr;
         }
         [Category("Trend"), Description("Gets the Right hand Scale object"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public Scale RightScale
@@ -522,6 +523,7 @@ public class Trend : Control
         public void  ResetRightScale()
         {
             this.rightScale = new Scale(0, ScaleMarkPositions.Right, ScaleMarkPositions.Right);
+            this.rightScale.PropertyChanged += this.propertyHdlr;
         }
         [Category("Trend"), Description("Gets or sets the Collection of Trace objects"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public TraceCollection Traces
@@ -554,7 +556,7 @@ public class Trend : Control
         }
         public void ResetTraces()
         {
-            this.traces = new TraceCollection(true);
+            this.Traces = new TraceCollection(true);
         }
         [Category("Trend"), Description("Gets or sets the Collection of Cursor objects"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public CursorCollection Cursors
@@ -585,7 +587,7 @@ public class Trend : Control
         }
         public void ResetCursors()
         {
-            this.cursors = new CursorCollection();
+            this.Cursors = new CursorCollection();
         }
         /// <summary>
         /// Negative or out-of-range values disable dragging. The mouse handlers check the bounds
