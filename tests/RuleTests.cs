@@ -124,7 +124,7 @@ namespace CyveDex.Controls.Tests
 		}
 
 		[Fact]
-		public void CursorTextWiderThanWhenFirstDrawnIsShownWhole()
+		public void CursorTextIsShownWholeAsItsWidthChanges()
 		{
 			HostedTrend trend = new HostedTrend();
 			NumericChannel level = new NumericChannel(0, 1000, "0.0", "Level");
@@ -143,6 +143,11 @@ namespace CyveDex.Controls.Tests
 			Thread.Sleep(1200);
 			trend.Paint(bmp, false);
 			Assert.True(Text(bmp, slot, trend.BackColor).Left < narrow - 10);
+			// Narrower again, no part of the wider text remains.
+			level.Value = new Values.Double(1);
+			Thread.Sleep(1200);
+			trend.Paint(bmp, false);
+			Assert.Equal(narrow, Text(bmp, slot, trend.BackColor).Left);
 		}
 
 		// Bounds of the pixels in an area that are not the background
