@@ -1,6 +1,8 @@
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using CyveDex.Controls;
+using Stubs;
 using Xunit;
 
 // libgdiplus under Mono may not be drawn into from two threads at once
@@ -43,6 +45,17 @@ namespace CyveDex.Controls.Tests
 				Repaint(FullRedraw, g);
 		}
 
+		/// <summary>
+		/// Lays the Trend out, then lets trace 0 sample a source holding Value for the given time
+		/// </summary>
+		public void Sample(double Value, int Milliseconds)
+		{
+			Traces[0].SourceChannel = new NumericChannel(0, 100, "0.0", "Level");
+			Paint().Dispose();
+			Traces[0].SourceChannel.Value = new Values.Double(Value);
+			Thread.Sleep(Milliseconds);
+		}
+
 		public void Press(int X, int Y)
 		{
 			OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, X, Y, 0));
@@ -82,13 +95,18 @@ namespace CyveDex.Controls.Tests
 		}
 
 		/// <summary>
-		/// Top and bottom rows of the paper, read from column 200 of a painted Trend with no trace
-		/// there: the grid line of the left scale's Maximum is its top, the baseline its bottom
+		/// Columns 200 to 202, mid paper: a grid mark, drawn over the baseline, takes one of them at most
+		/// </summary>
+		public static readonly Rectangle MidPaper = new Rectangle(200, 0, 3, 200);
+
+		/// <summary>
+		/// Top and bottom rows of the paper of a painted Trend with no trace in MidPaper: the grid
+		/// line of the left scale's Maximum is its top, the baseline its bottom
 		/// </summary>
 		public static void Paper(Bitmap Bmp, out int Top, out int Bottom)
 		{
-			Top = Find(Bmp, Color.SteelBlue, new Rectangle(200, 0, 1, Bmp.Height)).Top;
-			Bottom = Find(Bmp, Color.Black, new Rectangle(200, 0, 1, Bmp.Height)).Top;
+			Top = Find(Bmp, Color.SteelBlue, MidPaper).Top;
+			Bottom = Find(Bmp, Color.Black, MidPaper).Top;
 		}
 	}
 }

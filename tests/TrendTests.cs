@@ -109,10 +109,7 @@ namespace CyveDex.Controls.Tests
 		public void FreezeStopsScrollingAndResumesFromThePresent()
 		{
 			HostedTrend trend = new HostedTrend();
-			trend.Traces[0].SourceChannel = new NumericChannel(0, 100, "0.0", "Level");
-			trend.Paint().Dispose();
-			trend.Traces[0].SourceChannel.Value = new Values.Double(50);
-			Thread.Sleep(300);
+			trend.Sample(50, 300);
 
 			int start = HostedTrend.Find(trend.Paint(), Color.Red).Left;
 			trend.Freeze = true;
@@ -155,10 +152,7 @@ namespace CyveDex.Controls.Tests
 		public void ClearEmptiesTheHistory()
 		{
 			HostedTrend trend = new HostedTrend();
-			trend.Traces[0].SourceChannel = new NumericChannel(0, 100, "0.0", "Level");
-			trend.Paint().Dispose();
-			trend.Traces[0].SourceChannel.Value = new Values.Double(50);
-			Thread.Sleep(300);
+			trend.Sample(50, 300);
 			Assert.NotEqual(Rectangle.Empty, HostedTrend.Find(trend.Paint(), Color.Red));
 
 			trend.Clear();
@@ -178,7 +172,7 @@ namespace CyveDex.Controls.Tests
 
 			trend.BaselinePosition = 0.5;
 			trend.LeftScale.Color = Color.Blue;
-			Rectangle baseline = HostedTrend.Find(trend.Paint(), Color.Blue, new Rectangle(200, 0, 1, 200));
+			Rectangle baseline = HostedTrend.Find(trend.Paint(), Color.Blue, HostedTrend.MidPaper);
 			Assert.InRange(baseline.Top, 90, 110);
 
 			trend.GridEnabled = false;
