@@ -34,7 +34,7 @@ namespace CyveDex.Controls
 	/// A value scale drawn beside the Trend's paper, with major marks labelled by their values
 	/// and minor marks between them
 	/// </summary>
-	[TypeConverter(typeof(ObjectTypeConverter))]
+	[TypeConverter(typeof(ExpandableObjectConverter))]
 	public class Scale : SubObjectBase
 	{
 		private const int MAJOR_MARK_LENGTH = 6;
