@@ -143,11 +143,11 @@ namespace CyveDex.Controls.Tests
 			Thread.Sleep(1200);
 			trend.Paint(bmp, false);
 			Assert.True(Text(bmp, slot, trend.BackColor).Left < narrow - 10);
-			// Narrower again, no part of the wider text remains.
+			// Narrower again, no part of the wider text remains: the slot shows what a full paint shows.
 			level.Value = new Values.Double(1);
 			Thread.Sleep(1200);
 			trend.Paint(bmp, false);
-			Assert.Equal(narrow, Text(bmp, slot, trend.BackColor).Left);
+			Assert.Equal(Text(trend.Paint(), slot, trend.BackColor).Left, Text(bmp, slot, trend.BackColor).Left);
 		}
 
 		// Bounds of the pixels in an area that are not the background

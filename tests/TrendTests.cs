@@ -90,13 +90,15 @@ namespace CyveDex.Controls.Tests
 			Thread.Sleep(300);
 
 			Bitmap bmp = trend.Paint();
-			Rectangle cursor = HostedTrend.Find(bmp, Color.Magenta);
+			// Rows across the middle of the paper hold the cursor's line and none of its text.
+			Rectangle line = new Rectangle(0, 80, 400, 40);
+			Rectangle cursor = HostedTrend.Find(bmp, Color.Magenta, line);
 			int x = cursor.Left + cursor.Width / 2;
 			trend.Press(x, 100);
 			trend.Drag(x - 60, 100);
 			trend.Paint(bmp, false);
 			trend.Release(x - 60, 100);
-			cursor = HostedTrend.Find(trend.Paint(), Color.Magenta);
+			cursor = HostedTrend.Find(trend.Paint(), Color.Magenta, line);
 			Assert.InRange(cursor.Left + cursor.Width / 2, x - 62, x - 58);
 
 			int sample = 0;
