@@ -1106,8 +1106,10 @@ public class Trend : Control
                         {
                             this.traceGotMouse = true;
                             // The fraction counts up from the paper bottom. For example, a click
-                            // 25 pixels below the top of a 100-pixel paper gives 0.75.
+                            // 25 pixels below the top of a 100-pixel paper gives 0.75. A click
+                            // beside the grid marks below the paper is clamped to 0, as in a drag.
                             val = 1 - (double)(e.Y - this.paperRect.Top) / (double)this.paperRect.Height;
+                            val = System.Math.Max(0, System.Math.Min(1, val));
                             this.traces[this.enabledTrace].SetValueFromFraction(val, this.leftScale, this.rightScale);
                             this.Capture = true;
                         }

@@ -76,6 +76,9 @@ namespace CyveDex.Controls.Tests
 			Assert.Equal(100, ValueOf(output.Value));
 			trend.Release(HostedTrend.RightMargin.X, 0);
 			Assert.Equal(25, ValueOf(output.Value));
+			// Pressed beside the grid marks below the paper, the value stops at the scale's Minimum.
+			trend.Press(HostedTrend.RightMargin.X, bottom + 3);
+			Assert.Equal(0, ValueOf(output.Value));
 		}
 
 		[Fact]
