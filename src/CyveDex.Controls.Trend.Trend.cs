@@ -125,9 +125,9 @@ public class Trend : Control
             this.leftScaleWidth = 0;
             this.rightScaleWidth = 0;
             this.redrawNeeded = true;
-            // Environment.TickCount is in milliseconds and wraps after about 24.9 days of uptime.
-            // All scroll timing is based on it.
-            this.previousUpdateTime = System.Environment.TickCount;
+            // All scroll timing is in milliseconds of the Stopwatch clock, which, unlike
+            // Environment.TickCount, does not wrap after about 24.9 days of uptime.
+            this.previousUpdateTime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
             this.valueIndex = 0;
             this.scrollAmount = 0;
             this.capturedCursorIndex = -1;
@@ -427,7 +427,7 @@ public class Trend : Control
                     // update would scroll by the whole time spent frozen.
                     if (!this.freeze)
                     {
-                        this.previousUpdateTime = System.Environment.TickCount;
+                        this.previousUpdateTime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
                     }
                     this.AddToQueue(false);
                     this.OnPropertyChanged("Freeze");
@@ -1037,7 +1037,7 @@ public class Trend : Control
         {
             lock (this)
             {
-                long currentTime = System.Environment.TickCount;
+                long currentTime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
                 if (this.freeze)
                 {
                     return;
