@@ -593,8 +593,8 @@ namespace CyveDex.Controls
 						val = data[i];
 						// Example: val 75, minimum 50, range 100 gives d 0.25, so the point is
 						// yPtScale/4 pixels above yPtOffset. A zero range gives an infinite or NaN
-						// d.
-						d = (val - yd) / range;
+						// d. A stored NaN (TypeMismatch) stays just below the paper, as when sampled.
+						d = (double.IsInfinity(val) || double.IsNaN(val)) ? -0.02 : (val - yd) / range;
 						point[i] = (int)(yPtOffset - yPtScale * d);
 					}
 					last_minimum = yd;

@@ -52,6 +52,13 @@ namespace CyveDex.Controls.Tests
 			Assert.Equal(1, after.Height);
 			Assert.True(after.Top > before.Top + 10);
 			Assert.InRange(before.Left - after.Left, 0, 10);
+
+			// A stored sample that is not a number stays below the paper through a rescale.
+			trace.Value = "not a number";
+			Thread.Sleep(100);
+			trace.Maximum = 400;
+			Thread.Sleep(100);
+			Assert.True(HostedTrend.Find(trend.Paint(), Color.Red).Top > after.Top);
 		}
 
 		[Fact]
