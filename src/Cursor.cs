@@ -396,16 +396,13 @@ namespace CyveDex.Controls
 
 		private void DrawText( Graphics g, TraceCollection Traces, int ScrollRectRight, long ValueIndex, Brush BackBrush )
 		{
-			StringFormat sf = new StringFormat() ;
-			Brush textBrush = new SolidBrush( this.cursorColor ) ;
-			
-			// The brushes above are created before this check, so returning early skips disposing
-			// them.
 			if( this.traceIndex < 0 || 
 				this.traceIndex > Traces.Count - 1 )
 			{
 				return ;
 			}
+			StringFormat sf = new StringFormat() ;
+			Brush textBrush = new SolidBrush( this.cursorColor ) ;
 			// Each pixel left of the right edge counts as one sample back from ValueIndex. For
 			// example, ValueIndex 50 with the cursor 80 px from the edge gives -30, which wraps to
 			// 1970.
@@ -471,6 +468,7 @@ namespace CyveDex.Controls
 			g.DrawString( valueString, numberFont, textBrush, this.currentTextRect2, sf ) ;
 
 			textBrush.Dispose() ;
+			sf.Dispose() ;
 		}
 
 		/// <summary>
@@ -479,7 +477,7 @@ namespace CyveDex.Controls
 		/// <param name="g">Graphics object to measure strings against and draw with</param>
 		/// <param name="ScrollRect">The Rectangle representing the ScrollRegion of the Trend</param>
 		/// <param name="TimePerPixel">The timespan of each pixel, in milliseconds, i.e. TrendRange * 1000 / ScrollRect.Width</param>
-		/// <param name="TrendRange">Number of Seconds displayed</param>
+		/// <param name="TrendRange">Milliseconds displayed</param>
 		/// <returns>The region representing the whole vertical line which this cursor represents</returns>
 		protected internal Region Recalculate( Graphics g, Rectangle ScrollRect, int TrendRange, int TimePerPixel )
 		{
@@ -492,7 +490,7 @@ namespace CyveDex.Controls
 				{
 					this.position = 0 ;
 				}
-				else if( this.position < (this.width / 2 + 1 ) * TimePerPixel )
+				if( this.position < (this.width / 2 + 1 ) * TimePerPixel )
 				{
 					this.position = (this.width / 2 + 1) * TimePerPixel ;
 				}
@@ -542,6 +540,8 @@ namespace CyveDex.Controls
 				{
 					this.textRect = Rectangle.Empty ;
 					this.textRect2 = Rectangle.Empty ;
+					this.currentTextRect = Rectangle.Empty ;
+					this.currentTextRect2 = Rectangle.Empty ;
 				}
 			}
 			else
@@ -594,7 +594,7 @@ namespace CyveDex.Controls
 		/// <param name="XPos">X coordinate representing new cursor position</param>
 		/// <param name="ScrollRect">The Rectangle representing the ScrollRegion of the Trend</param>
 		/// <param name="TimePerPixel">The timespan of each pixel, in milliseconds, i.e. TrendRange * 1000 / ScrollRect.Width</param>
-		/// <param name="TrendRange">Number of Seconds displayed</param>
+		/// <param name="TrendRange">Milliseconds displayed</param>
 		/// <returns>The region requiring redrawing</returns>
 		protected internal Region Move( Graphics g, int XPos, Rectangle ScrollRect, int TimePerPixel, int TrendRange )
 		{
@@ -619,7 +619,7 @@ namespace CyveDex.Controls
 			rgn.Union( this.currentTextRect ) ;
 			rgn.Union( this.currentTextRect2 ) ;
 			
-			this.Recalculate( g, ScrollRect, TrendRange, TimePerPixel ) ;
+			this.Recalculate( g, ScrollRect, TrendRange, TimePerPixel ).Dispose() ;
 			return rgn ;
 		}
 

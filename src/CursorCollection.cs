@@ -113,7 +113,7 @@ namespace CyveDex.Controls
 		/// </summary>
 		/// <param name="g">Graphics object to draw to</param>
 		/// <param name="ScrollRect">The Rectangle representing the Trend Scroll region</param>
-		/// <param name="TrendRange">The Seconds to display</param>
+		/// <param name="TrendRange">Milliseconds displayed</param>
 		/// <param name="TimePerPixel">The timespan of each pixel, in milliseconds, i.e. TrendRange * 1000 / ScrollRect.Width</param>
 		/// <returns>The Region representing the area required for the cursor lines</returns>
 		protected internal Region Recalculate( Graphics g, Rectangle ScrollRect, int TrendRange, int TimePerPixel )
@@ -129,6 +129,7 @@ namespace CyveDex.Controls
 				// it must run before Draw or PointInCursor after any resize or range change.
 				cursRegion = cu.Recalculate( g, ScrollRect, TrendRange, TimePerPixel ) ;
 				RecalcRegion.Exclude( cursRegion ) ;
+				cursRegion.Dispose() ;
 			}
 			return RecalcRegion ;
 		}
@@ -174,7 +175,7 @@ namespace CyveDex.Controls
 		/// <param name="XPos">X coordinate representing new cursor position</param>
 		/// <param name="ScrollRect">The Rectangle representing the ScrollRegion of the Trend</param>
 		/// <param name="TimePerPixel">The timespan of each pixel, in milliseconds, i.e. TrendRange * 1000 / ScrollRect.Width</param>
-		/// <param name="TrendRange">Number of Seconds displayed</param>
+		/// <param name="TrendRange">Milliseconds displayed</param>
 		/// <param name="OldCursorRgn">The region before movement</param>
 		/// <returns>The region requiring redrawing (the cursor region and _all_ later cursor regions!)</returns>
 		protected internal Region MoveCursor( int CursorIndex, Graphics g, int XPos, Rectangle ScrollRect, int TimePerPixel, int TrendRange, out Region OldCursorRgn )
