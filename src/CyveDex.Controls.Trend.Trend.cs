@@ -507,6 +507,7 @@ public class Trend : Control
         {
             this.leftScale = new Scale(1);
             this.leftScale.PropertyChanged += this.propertyHdlr;
+            this.leftScale.ObjectSearch += this.searchHdlr;
         }
         [Category("Trend"), Description("Gets the Right hand Scale object"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public Scale RightScale
@@ -524,6 +525,7 @@ public class Trend : Control
         {
             this.rightScale = new Scale(0, ScaleMarkPositions.Right, ScaleMarkPositions.Right);
             this.rightScale.PropertyChanged += this.propertyHdlr;
+            this.rightScale.ObjectSearch += this.searchHdlr;
         }
         [Category("Trend"), Description("Gets or sets the Collection of Trace objects"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public TraceCollection Traces
@@ -632,9 +634,11 @@ public class Trend : Control
                 // needs the Graphics object. Both its old and new areas join the redraw region.
                 if (this.cursorMoved)
                 {
+                    this.scrollRgn.Dispose();
                     this.scrollRgn = this.cursors.MoveCursor(this.capturedCursorIndex, g, this.newXPos, this.scrollRect, this.timePerPixel, this.actualRange, out cursorRgn);
                     this.doneRecalculate = true;
                     this.redrawRgn.Union(cursorRgn);
+                    cursorRgn.Dispose();
                     this.drawCursors = true;
                     this.redrawNeeded = true;
                     this.redrawAll = true;
@@ -693,11 +697,13 @@ public class Trend : Control
         private void Recalculate(System.Drawing.Graphics g)
         {
             this.CalculateTrendRectangles();
+            this.scrollRgn.Dispose();
             this.scrollRgn = this.cursors.Recalculate(g, this.scrollRect, this.actualRange, this.timePerPixel);
             System.Drawing.Rectangle paperR = this.paperRect;
             // One extra row is included so that a value at the minimum, drawn on paperRect.Bottom,
             // is not clipped away.
             paperR.Height += 1;
+            this.traceRgn.Dispose();
             this.traceRgn = new System.Drawing.Region(paperR);
             this.gridLineInterval = (int)(this.gridLineEvery * 1000);
             this.gridMarkInterval = (int)(this.gridMarkEvery * 1000);
@@ -980,6 +986,7 @@ public class Trend : Control
                 gridPen.Dispose();
             }
             blackPen.Dispose();
+            brush.Dispose();
             g.Clip = DrawRegion;
             // Traces are clipped to the paper so values outside the scale range do not spill over
             // the scales.
@@ -1060,7 +1067,7 @@ public class Trend : Control
                     this.scrollAmount += pixelSteps;
                     int yIndex = (int)((this.valueIndex + 1) % 2000);
                     // The skipped columns get the current stamp. When the gap is as wide as the
-                    // paper, only one slot is written, because the whole view is replaced.
+                    // paper, only the newest slot is written, because the whole view is replaced.
                     if (pixelSteps > 1 && pixelSteps < this.paperRect.Width)
                     {
                         for (long loop = 1; loop < pixelSteps; loop++)
@@ -1068,6 +1075,10 @@ public class Trend : Control
                             this.time[yIndex] = currentTime;
                             yIndex = (yIndex + 1) % Trend.MAX_DATA_VALUES;
                         }
+                    }
+                    else if (pixelSteps > 1)
+                    {
+                        yIndex = (int)((this.valueIndex + pixelSteps) % Trend.MAX_DATA_VALUES);
                     }
                     this.time[yIndex] = currentTime;
                     long xIndex = this.valueIndex;

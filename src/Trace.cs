@@ -618,7 +618,7 @@ namespace CyveDex.Controls
 
 			// When the chart has scrolled more than one pixel, the gap is filled by straight
 			// interpolation from the previous sample. A scroll of the whole width or more fills
-			// nothing, leaving only the new sample.
+			// nothing, leaving only the new sample in the newest column.
 			if (ScrollAmount > 1 && ScrollAmount < NoOfPixels)
 			{
 				// Reads the previous sample at ValueIndex; a NaN there makes every filled value
@@ -638,6 +638,8 @@ namespace CyveDex.Controls
 					NextValueIndex = (NextValueIndex + 1) % 2000;
 				}
 			}
+			else if (ScrollAmount > 1)
+				NextValueIndex = (int)((ValueIndex + ScrollAmount) % 2000);
 
 			// The new sample goes one step after the filled gap, and lastY keeps its pixel for the
 			// next interpolation.
