@@ -617,9 +617,9 @@ namespace CyveDex.Controls
 			yPt = (int)(yPtOffset - yPtScale * d);
 
 			// When the chart has scrolled more than one pixel, the gap is filled by straight
-			// interpolation from the previous sample. A scroll of the whole width or more fills
-			// nothing, leaving only the new sample in the newest column.
-			if (ScrollAmount > 1 && ScrollAmount < NoOfPixels)
+			// interpolation from the previous sample. A scroll of the whole width or more, or one
+			// after an empty slot, fills nothing, leaving only the new sample in the newest column.
+			if (ScrollAmount > 1 && ScrollAmount < NoOfPixels && point[ValueIndex] != -1)
 			{
 				// Reads the previous sample at ValueIndex; a NaN there makes every filled value
 				// NaN.

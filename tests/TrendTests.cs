@@ -25,16 +25,22 @@ namespace CyveDex.Controls.Tests
 			HostedTrend trend = new HostedTrend();
 			NumericChannel level = new NumericChannel(0, 100, "0.0", "Level");
 			trend.Traces[0].SourceChannel = level;
-			trend.Paint().Dispose();
+			int top, bottom;
+			HostedTrend.Paper(trend.Paint(), out top, out bottom);
 
 			level.Value = new Values.Double(20);
-			Thread.Sleep(500);
+			// A paint that holds the Trend for some pixel periods delays the first sample; the
+			// history starts there, with no line in from the top.
+			lock (trend)
+				Thread.Sleep(200);
+			Thread.Sleep(300);
 			level.Value = new Values.Double(80);
 			Thread.Sleep(500);
 			Bitmap bmp = trend.Paint();
 
 			Rectangle red = HostedTrend.Find(bmp, Color.Red);
 			Assert.True(red.Height > 40, "both values drawn: " + red);
+			Assert.True(red.Top > top + 10, "nothing above 80: " + red);
 			// The newest value (80) is at the right, above the older one.
 			Rectangle newest = HostedTrend.Find(bmp, Color.Red, new Rectangle(red.Right - 1, 0, 1, bmp.Height));
 			Assert.True(newest.Bottom < red.Top + 5, "newest value at the top right");
