@@ -127,7 +127,7 @@ public class Trend : Control
             this.redrawNeeded = true;
             // All scroll timing is in milliseconds of the Stopwatch clock, which, unlike
             // Environment.TickCount, does not wrap after about 24.9 days of uptime.
-            this.previousUpdateTime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
+            this.previousUpdateTime = Trend.Now();
             this.valueIndex = 0;
             this.scrollAmount = 0;
             this.capturedCursorIndex = -1;
@@ -427,7 +427,7 @@ public class Trend : Control
                     // update would scroll by the whole time spent frozen.
                     if (!this.freeze)
                     {
-                        this.previousUpdateTime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
+                        this.previousUpdateTime = Trend.Now();
                     }
                     this.AddToQueue(false);
                     this.OnPropertyChanged("Freeze");
@@ -1037,6 +1037,13 @@ public class Trend : Control
             }
         }
         /// <summary>
+        /// Milliseconds of the Stopwatch clock, the time base of all scroll timing
+        /// </summary>
+        private static long Now()
+        {
+            return System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
+        }
+        /// <summary>
         /// Timer callback from the shared pool. It advances time in whole pixel columns and queues
         /// a repaint only when at least one column has passed.
         /// </summary>
@@ -1044,7 +1051,7 @@ public class Trend : Control
         {
             lock (this)
             {
-                long currentTime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
+                long currentTime = Trend.Now();
                 if (this.freeze)
                 {
                     return;
