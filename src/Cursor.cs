@@ -409,7 +409,7 @@ namespace CyveDex.Controls
 			long index = ValueIndex - (ScrollRectRight - this.xPosition) ;
 			if( index < 0 )
 			{
-				index += 2000 ;
+				index += Trend.MAX_DATA_VALUES ;
 			}
 			string valueString = Traces[this.traceIndex].GetPastValueString( index ) ;
 			
@@ -425,7 +425,7 @@ namespace CyveDex.Controls
 			{
 				cursTimeString = ts.Minutes.ToString() + ":" + ts.Seconds.ToString("00") ;
 			}
-			else if( this.position < TimeSpan.TicksPerDay / 10000 )
+			else if( this.position < TimeSpan.TicksPerDay / TimeSpan.TicksPerMillisecond )
 			{
 				cursTimeString = ts.Hours.ToString() + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00") ;
 			}

@@ -64,12 +64,12 @@ namespace CyveDex.Controls
 			propertyHdlr = new PropertyChangedEventHandler(OnSourcePropertyChanged);
 			krtValue = Values.Values.NotConnected;
 			lastY = 0;
-			// Both buffers hold 2000 samples as a ring; every index computation below wraps at
-			// 2000 and must change with this size.
-			data = new double[2000];
-			point = new int[2000];
+			// Both buffers hold one sample per slot of the Trend's time ring, and every index
+			// computation below wraps at its size.
+			data = new double[Trend.MAX_DATA_VALUES];
+			point = new int[Trend.MAX_DATA_VALUES];
 			// A point of -1 marks an empty slot; Draw stops at the first one it meets.
-			for (int i = 0; i < 2000; i++)
+			for (int i = 0; i < Trend.MAX_DATA_VALUES; i++)
 				point[i] = -1;
 		}
 
@@ -511,8 +511,8 @@ namespace CyveDex.Controls
 
 			for (i = 0; i < NoOfPoints; i++)
 			{
-				// Walks the ring backwards from Offset and wraps from 0 to index 1999.
-				if (ThisOffset < 0) ThisOffset = 1999;
+				// Walks the ring backwards from Offset and wraps from 0 to its last index.
+				if (ThisOffset < 0) ThisOffset = Trend.MAX_DATA_VALUES - 1;
 				// X runs right to left, one pixel per sample, shifted by StartPoint.
 				pts[i].X = RectRight - i - 1 + StartPoint;
 				pts[i].Y = point[ThisOffset--];
@@ -546,7 +546,7 @@ namespace CyveDex.Controls
 		/// <param name="RectBottom">Y-ordinate of the bottom of the Values area</param>
 		protected internal void ResetData(int NoOfPixels, int RectBottom)
 		{
-			for (int i = 0; i < 2000; i++)
+			for (int i = 0; i < Trend.MAX_DATA_VALUES; i++)
 				point[i] = -1;
 		}
 
@@ -613,7 +613,7 @@ namespace CyveDex.Controls
 			else
 				d = -0.02;
 
-			int NextValueIndex = (int)((ValueIndex + 1) % 2000);
+			int NextValueIndex = (int)((ValueIndex + 1) % Trend.MAX_DATA_VALUES);
 			yPt = (int)(yPtOffset - yPtScale * d);
 
 			// When the chart has scrolled more than one pixel, the gap is filled by straight
@@ -635,11 +635,11 @@ namespace CyveDex.Controls
 				{
 					data[NextValueIndex] = oldVal + delta * i;
 					point[NextValueIndex] = lastY + (int)(ydelta * i);
-					NextValueIndex = (NextValueIndex + 1) % 2000;
+					NextValueIndex = (NextValueIndex + 1) % Trend.MAX_DATA_VALUES;
 				}
 			}
 			else if (ScrollAmount > 1)
-				NextValueIndex = (int)((ValueIndex + ScrollAmount) % 2000);
+				NextValueIndex = (int)((ValueIndex + ScrollAmount) % Trend.MAX_DATA_VALUES);
 
 			// The new sample goes one step after the filled gap, and lastY keeps its pixel for the
 			// next interpolation.
@@ -704,8 +704,8 @@ namespace CyveDex.Controls
 		/// <returns>Stored value</returns>
 		public double GetPastValue(long Offset)
 		{
-			// Any index outside the 2000-sample ring gives NaN.
-			if (Offset >= 0 && Offset < 2000)
+			// Any index outside the ring gives NaN.
+			if (Offset >= 0 && Offset < Trend.MAX_DATA_VALUES)
 				return data[Offset];
 			return double.NaN;
 		}
@@ -717,7 +717,7 @@ namespace CyveDex.Controls
 		/// <returns>Stored value as a string formatted according to the source's format specifier</returns>
 		public string GetPastValueString(long Offset)
 		{
-			if (Offset >= 0 && Offset < 2000)
+			if (Offset >= 0 && Offset < Trend.MAX_DATA_VALUES)
 			{
 				INumericChannel chan = sourceChannel as INumericChannel;
 				if (chan == null)

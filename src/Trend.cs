@@ -730,11 +730,11 @@ public class Trend : Control
             // pixels per scale. Integer division truncates.
             scaleW = this.scaleWidthIsPercent ? this.DisplayRectangle.Width * this.scaleWidth / 100 : this.scaleWidth;
             // A disabled scale still reserves 5 pixels of margin.
-            this.leftScaleWidth = this.leftScale.Enabled ? scaleW + 1 : 5;
-            this.rightScaleWidth = this.rightScale.Enabled ? scaleW + 1 : 5;
+            this.leftScaleWidth = this.leftScale.Enabled ? scaleW + 1 : Trend.BORDER_WIDTH;
+            this.rightScaleWidth = this.rightScale.Enabled ? scaleW + 1 : Trend.BORDER_WIDTH;
             this.paperRect.X += this.leftScaleWidth;
             this.paperRect.Width -= this.leftScaleWidth + this.rightScaleWidth;
-            this.paperRect.Y += 5;
+            this.paperRect.Y += Trend.BORDER_WIDTH;
             this.paperRect.Height -= Trend.GRID_MARK_WIDTH;
             textH = System.Math.Abs((int)(this.Font.GetHeight() / 2));
             if (this.cursors.CursorVisible())
@@ -1072,7 +1072,7 @@ public class Trend : Control
                         pixelSteps = 0;
                     }
                     this.scrollAmount += pixelSteps;
-                    int yIndex = (int)((this.valueIndex + 1) % 2000);
+                    int yIndex = (int)((this.valueIndex + 1) % Trend.MAX_DATA_VALUES);
                     // The skipped columns get the current stamp. When the gap is as wide as the
                     // paper, only the newest slot is written, because the whole view is replaced.
                     if (pixelSteps > 1 && pixelSteps < this.paperRect.Width)
@@ -1089,8 +1089,8 @@ public class Trend : Control
                     }
                     this.time[yIndex] = currentTime;
                     long xIndex = this.valueIndex;
-                    // The ring index advances by the number of columns scrolled, wrapping at 2000.
-                    this.valueIndex = ((this.valueIndex + pixelSteps) % 2000);
+                    // The ring index advances by the number of columns scrolled, wrapping at its size.
+                    this.valueIndex = ((this.valueIndex + pixelSteps) % Trend.MAX_DATA_VALUES);
                     this.previousUpdateTime = currentTime;
                     // Traces take the previous index so they can fill every column passed since
                     // the last update.
