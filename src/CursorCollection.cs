@@ -156,15 +156,14 @@ namespace CyveDex.Controls
 		{
 			// The passed region is changed in place and returned, not copied, so the caller's
 			// region grows by every cursor's text boxes.
-			Region RetRegion = ScrollRegion ;
 			foreach( Cursor crs in this )
 			{
 				// Hidden cursors, or those with numbers hidden, return an empty rectangle, so the
 				// union adds nothing for them.
-				RetRegion.Union( crs.GetTextRect() ) ;
-				RetRegion.Union( crs.GetTextRect2() ) ;
+				ScrollRegion.Union( crs.GetTextRect() ) ;
+				ScrollRegion.Union( crs.GetTextRect2() ) ;
 			}
-			return RetRegion ;
+			return ScrollRegion ;
 		}
 
 		/// <summary>

@@ -630,7 +630,7 @@ namespace CyveDex.Controls
 				ydiff = yPt - lastY;
 				// Example: lastY 40, yPt 60, ScrollAmount 4 gives ydelta 5 and filled points 45,
 				// 50, 55 before 60 is stored.
-				ydelta = (double)ydiff / (double)ScrollAmount;
+				ydelta = ydiff / ScrollAmount;
 				for (i = 1; i < ScrollAmount; i++)
 				{
 					data[NextValueIndex] = oldVal + delta * i;

@@ -138,7 +138,7 @@ public class Trend : Control
             // whatever column it reads.
             for (int i = 0; i < Trend.MAX_DATA_VALUES; i++)
             {
-                this.time.SetValue(this.previousUpdateTime, i);
+                this.time[i] = this.previousUpdateTime;
             }
             this.leftScale = new Scale(1);
             // Marks sit on the right so they face away from the paper.
@@ -897,7 +897,7 @@ public class Trend : Control
                                 // The label time is now minus the column's age. For example, 68
                                 // columns at 34 ms gives 2.312 s ago.
                                 System.DateTime lab = System.DateTime.Now - new System.TimeSpan(0, 0, 0, 0, (this.scrollRect.Right - xSpot) * this.timePerPixel);
-                                g.DrawString(lab.ToLongTimeString(), this.Font, brush, xSpot, (int)(yPos + (this.baselinePosition == 0 ? 7 : 4)));                                
+                                g.DrawString(lab.ToLongTimeString(), this.Font, brush, xSpot, yPos + (this.baselinePosition == 0 ? 7 : 4));                                
                             }
                         }
                     }
@@ -1126,7 +1126,7 @@ public class Trend : Control
                             // The fraction counts up from the paper bottom. For example, a click
                             // 25 pixels below the top of a 100-pixel paper gives 0.75. A click
                             // beside the grid marks below the paper is clamped to 0, as in a drag.
-                            val = 1 - (double)(e.Y - this.paperRect.Top) / (double)this.paperRect.Height;
+                            val = 1 - (double)(e.Y - this.paperRect.Top) / this.paperRect.Height;
                             val = System.Math.Max(0, System.Math.Min(1, val));
                             this.traces[this.enabledTrace].SetValueFromFraction(val, this.leftScale, this.rightScale);
                             this.Capture = true;
@@ -1151,7 +1151,7 @@ public class Trend : Control
                 {
                     // While dragging, the pointer may leave the paper, so the fraction is clamped
                     // to 0..1.
-                    double val = 1 - (double)(e.Y - this.paperRect.Top) / (double)this.paperRect.Height;
+                    double val = 1 - (double)(e.Y - this.paperRect.Top) / this.paperRect.Height;
                     if (val > 1)
                     {
                         val = 1;
