@@ -663,7 +663,7 @@ public class Trend : Control
                     this.drawCursors = true;
                     g.IntersectClip(region);
                     this.redrawNeeded = false;
-                    this.DrawText(g, false, g.Clip);
+                    this.DrawScrollRegion(g, false, g.Clip);
                 }
                 else
                 {
@@ -679,7 +679,7 @@ public class Trend : Control
                         region.Intersect(this.scrollRgn);
                     }
                     g.IntersectClip(region);
-                    this.DrawText(g, true, g.Clip);
+                    this.DrawScrollRegion(g, true, g.Clip);
                 }
                 // The per-paint flags and regions are cleared only after drawing, so the next
                 // paint starts from a clean state.
@@ -791,7 +791,7 @@ public class Trend : Control
         /// The scroll strip and the cursors are composed on an off-screen bitmap and copied in one
         /// DrawImage. This avoids flicker while scrolling.
         /// </summary>
-        private void DrawText(System.Drawing.Graphics g, bool Scroll, System.Drawing.Region DrawRegion)
+        private void DrawScrollRegion(System.Drawing.Graphics g, bool Scroll, System.Drawing.Region DrawRegion)
         {
             // Areas uncovered by a moved cursor are cleared to the background before the strip is
             // redrawn.
@@ -840,7 +840,7 @@ public class Trend : Control
         /// </summary>
         private void RedrawTrendSegment(System.Drawing.Graphics g, System.Drawing.Rectangle Segment, System.Drawing.Region DrawRegion)
         {
-            System.Drawing.Pen blackPen = new System.Drawing.Pen(this.leftScale.Color, 1);
+            System.Drawing.Pen baselinePen = new System.Drawing.Pen(this.leftScale.Color, 1);
             System.Drawing.Brush brush = new System.Drawing.SolidBrush(this.leftScale.Color);
             int xIndex;
             int traceCount;
@@ -955,7 +955,7 @@ public class Trend : Control
                         }
                     }
                 }
-                g.DrawLine(blackPen, Segment.X, yPos, Segment.Right, yPos);
+                g.DrawLine(baselinePen, Segment.X, yPos, Segment.Right, yPos);
                 if (this.gridMarksEnabled)
                 {
                     Pen markPen = new Pen(this.gridMarkColor, 1);
@@ -985,7 +985,7 @@ public class Trend : Control
                 }
                 gridPen.Dispose();
             }
-            blackPen.Dispose();
+            baselinePen.Dispose();
             brush.Dispose();
             g.Clip = DrawRegion;
             // Traces are clipped to the paper so values outside the scale range do not spill over
@@ -1072,29 +1072,29 @@ public class Trend : Control
                         pixelSteps = 0;
                     }
                     this.scrollAmount += pixelSteps;
-                    int yIndex = (int)((this.valueIndex + 1) % Trend.MAX_DATA_VALUES);
+                    int stampIndex = (int)((this.valueIndex + 1) % Trend.MAX_DATA_VALUES);
                     // The skipped columns get the current stamp. When the gap is as wide as the
                     // paper, only the newest slot is written, because the whole view is replaced.
                     if (pixelSteps > 1 && pixelSteps < this.paperRect.Width)
                     {
                         for (long loop = 1; loop < pixelSteps; loop++)
                         {
-                            this.time[yIndex] = currentTime;
-                            yIndex = (yIndex + 1) % Trend.MAX_DATA_VALUES;
+                            this.time[stampIndex] = currentTime;
+                            stampIndex = (stampIndex + 1) % Trend.MAX_DATA_VALUES;
                         }
                     }
                     else if (pixelSteps > 1)
                     {
-                        yIndex = (int)((this.valueIndex + pixelSteps) % Trend.MAX_DATA_VALUES);
+                        stampIndex = (int)((this.valueIndex + pixelSteps) % Trend.MAX_DATA_VALUES);
                     }
-                    this.time[yIndex] = currentTime;
-                    long xIndex = this.valueIndex;
+                    this.time[stampIndex] = currentTime;
+                    long previousIndex = this.valueIndex;
                     // The ring index advances by the number of columns scrolled, wrapping at its size.
                     this.valueIndex = ((this.valueIndex + pixelSteps) % Trend.MAX_DATA_VALUES);
                     this.previousUpdateTime = currentTime;
                     // Traces take the previous index so they can fill every column passed since
                     // the last update.
-                    this.traces.UpdateValues(xIndex, this.yPointOffset, this.yPointScale, pixelSteps, this.paperRect.Width, this.leftScale, this.rightScale);
+                    this.traces.UpdateValues(previousIndex, this.yPointOffset, this.yPointScale, pixelSteps, this.paperRect.Width, this.leftScale, this.rightScale);
                 }
                 if (doUpdate)
                 {
