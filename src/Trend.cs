@@ -1126,8 +1126,7 @@ public class Trend : Control
                             // The fraction counts up from the paper bottom. For example, a click
                             // 25 pixels below the top of a 100-pixel paper gives 0.75. A click
                             // beside the grid marks below the paper is clamped to 0, as in a drag.
-                            val = 1 - (double)(e.Y - this.paperRect.Top) / this.paperRect.Height;
-                            val = System.Math.Max(0, System.Math.Min(1, val));
+                            val = this.FractionAt(e.Y);
                             this.traces[this.enabledTrace].SetValueFromFraction(val, this.leftScale, this.rightScale);
                             this.Capture = true;
                         }
@@ -1135,6 +1134,23 @@ public class Trend : Control
                 }
             }
             base.OnMouseDown(e);
+        }
+        /// <summary>
+        /// Fraction of the paper height that pointer row Y lies above the paper bottom. A drag may
+        /// leave the paper and a press may lie beside the marks below it, so it is clamped to 0..1.
+        /// </summary>
+        private double FractionAt(int Y)
+        {
+            double val = 1 - (double)(Y - this.paperRect.Top) / this.paperRect.Height;
+            if (val > 1)
+            {
+                val = 1;
+            }
+            else if (val < 0)
+            {
+                val = 0;
+            }
+            return val;
         }
         protected override void OnMouseMove(System.Windows.Forms.MouseEventArgs e)
         {
@@ -1149,17 +1165,7 @@ public class Trend : Control
                 }
                 else if (this.traceGotMouse)
                 {
-                    // While dragging, the pointer may leave the paper, so the fraction is clamped
-                    // to 0..1.
-                    double val = 1 - (double)(e.Y - this.paperRect.Top) / this.paperRect.Height;
-                    if (val > 1)
-                    {
-                        val = 1;
-                    }
-                    else if (val < 0)
-                    {
-                        val = 0;
-                    }
+                    double val = this.FractionAt(e.Y);
                     this.traces[this.enabledTrace].SetValueFromFraction(val, this.leftScale, this.rightScale);
                 }
             }
