@@ -594,7 +594,7 @@ namespace CyveDex.Controls
 						// Example: val 75, minimum 50, range 100 gives d 0.25, so the point is
 						// yPtScale/4 pixels above yPtOffset. A zero range gives an infinite or NaN
 						// d. A stored NaN (TypeMismatch) stays just below the paper, as when sampled.
-						d = (double.IsInfinity(val) || double.IsNaN(val)) ? -0.02 : (val - yd) / range;
+						d = Fraction(val, yd, range);
 						point[i] = (int)(yPtOffset - yPtScale * d);
 					}
 					last_minimum = yd;
@@ -605,13 +605,7 @@ namespace CyveDex.Controls
 			// Non-double values such as TypeMismatch are kept as NaN in the data buffer.
 			val = (krtValue is Values.Double) ? ((Values.Double)krtValue).ToDouble() : double.NaN;
 
-			if ((!double.IsInfinity(val)) && (!double.IsNaN(val)))
-			{
-				d = (val-yd)/range;
-
-			}
-			else
-				d = -0.02;
+			d = Fraction(val, yd, range);
 
 			int NextValueIndex = (int)((ValueIndex + 1) % Trend.MAX_DATA_VALUES);
 			yPt = (int)(yPtOffset - yPtScale * d);
@@ -646,6 +640,17 @@ namespace CyveDex.Controls
 			data[NextValueIndex] = val;
 			point[NextValueIndex] = yPt;
 			lastY = yPt;
+		}
+
+		/// <summary>
+		/// Returns the fraction of Range that Val lies above Min; a value that is not a number lies
+		/// just below the paper
+		/// </summary>
+		private static double Fraction(double Val, double Min, double Range)
+		{
+			if ((!double.IsInfinity(Val)) && (!double.IsNaN(Val)))
+				return (Val-Min)/Range;
+			return -0.02;
 		}
 
 		/// <summary>
